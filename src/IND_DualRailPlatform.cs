@@ -1,0 +1,150 @@
+namespace Subassembly
+{
+    using System;
+    using System.Reflection;
+    using System.Windows.Forms;       
+
+    using Application = System.Windows.Forms.Application;
+    using System.CodeDom.Compiler;
+    using Microsoft.CSharp;
+    using System.IO;
+      
+    /// <summary>
+    /// Each instance forwards calls to one proxy object shared through static fields, built once
+    /// per process by the static constructor.
+    /// </summary>
+    internal class IND_DualRailPlatform
+    {
+        #region Private members        
+
+        private static System.Object _subassemblyProxy;
+        private static System.Reflection.MethodInfo _DrawMethod;
+        private static System.Reflection.MethodInfo _GetLogicalNamesMethod;
+        private static System.Reflection.MethodInfo _GetInputParametersMethod;
+        private static System.Reflection.MethodInfo _GetOutputParametersMethod;              
+        #endregion
+        //------------------------------------------------------------------
+        static IND_DualRailPlatform()
+        {
+            _subassemblyProxy = null;
+            _DrawMethod = null;
+            _GetLogicalNamesMethod = null;
+            _GetInputParametersMethod = null;
+            _GetOutputParametersMethod = null;   
+            
+            string compilerPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            string outputDLLPath = Path.Combine(compilerPath, @"5e266cc4b67744749073add3931f766c_Proxy.dll");
+            string proxyPath = Path.GetDirectoryName(Application.ExecutablePath);            
+            string templateFile = Path.Combine(proxyPath, @"ProxyDllTemplate.tpl");
+
+            bool bRecompileProxy = false;
+            if (!File.Exists(outputDLLPath)) 
+                bRecompileProxy = true;
+            else
+            {
+                if (File.Exists(templateFile))
+                {
+                    DateTime outputProxyDLLTime = File.GetLastWriteTime(outputDLLPath);
+                    DateTime templateTime = File.GetLastWriteTime(templateFile);
+                    // The library is rebuilt only when the template was written after it; an equal
+                    // timestamp keeps the existing library.
+                    if (outputProxyDLLTime < templateTime)
+                        bRecompileProxy = true;
+                }
+                else
+                {
+                    // When the library exists but the template does not, the constructor returns
+                    // before loading anything, so the proxy and all four method handles stay null.
+                    return;
+                }
+            }
+
+            if (bRecompileProxy)
+            {
+                string sourceCodes = File.ReadAllText(templateFile);
+                // The template's placeholders are replaced with this component's class name, file
+                // name and version before compiling.
+                sourceCodes = sourceCodes.Replace("%SubassemblyClassName_Proxy%", "IND_DualRailPlatform");
+                sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%", "5e266cc4b67744749073add3931f766c");
+                sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.5.131.0");                
+
+                string assemblyFormsWindows = @"System.Windows.Forms.dll";
+                string assemblyMicrosoftCSharp = @"Microsoft.CSharp.dll";
+                string assemblyDataDLL = @"System.dll";
+                string[] assembliesReferenced = new string[] { assemblyFormsWindows, assemblyMicrosoftCSharp, assemblyDataDLL };
+
+                // The old library is deleted before compiling so the compiler writes a fresh file
+                // at the same path.
+                if (File.Exists(outputDLLPath))
+                    File.Delete(outputDLLPath);
+
+                CompileCodes(sourceCodes, assembliesReferenced, outputDLLPath);
+            }
+               
+            InitializeMethods(outputDLLPath);
+        }
+
+        //------------------------------------------------------------------
+        private static void InitializeMethods(string dllFile)
+        {
+            // Any load or lookup failure is absorbed here, so the static constructor itself does
+            // not throw for these steps.
+            try
+            {                
+                Assembly proxyAsm = System.Reflection.Assembly.LoadFrom(dllFile);
+                // Passing true makes a missing type throw, and the catch below leaves the members
+                // unset instead of only some of them.
+                Type subType = proxyAsm.GetType("Autodesk.SubassemblyComposer.CivilRuntime.IND_DualRailPlatform", true);
+                _DrawMethod = subType.GetMethod("Draw");
+                _GetLogicalNamesMethod = subType.GetMethod("GetLogicalNames");
+                _GetInputParametersMethod = subType.GetMethod("GetInputParameters");
+                _GetOutputParametersMethod = subType.GetMethod("GetOutputParameters");
+                _subassemblyProxy = Activator.CreateInstance(subType);
+            }
+            catch (Exception )
+            {
+            }
+        }
+
+        private static void CompileCodes(string sourceCodes, string[] assembliesReferenced, string outputDLLPath)
+        {
+            // The true argument keeps the compiler's temporary files after the build.
+            CompilerParameters cp = new CompilerParameters(assembliesReferenced, outputDLLPath, true);
+            cp.GenerateExecutable = false;
+
+            // Invoke compilation of the source file.
+            using (CSharpCodeProvider csc = new CSharpCodeProvider())
+            {
+                CompilerResults cr = csc.CompileAssemblyFromSource(cp, new string[] { sourceCodes });
+
+                // A compile failure throws out of the static constructor, so the class cannot be
+                // used afterwards in this process.
+                if (cr.Errors.HasErrors)
+                {
+                    throw new ApplicationException("Failed to compile assembly from source!" + cr.Errors.ToString());
+                }
+            }
+        }
+
+        /// <summary>
+        /// No arguments are passed, so the proxy methods must take no parameters.
+        /// </summary>
+        public void Draw() 
+        { 
+            _DrawMethod.Invoke(_subassemblyProxy, null);
+        }
+        public void GetLogicalNames() 
+        { 
+            _GetLogicalNamesMethod.Invoke(_subassemblyProxy, null); 
+        }
+        public void GetOutputParameters() 
+        { 
+            _GetOutputParametersMethod.Invoke(_subassemblyProxy, null); 
+        }
+        public void GetInputParameters() 
+        { 
+            _GetInputParametersMethod.Invoke(_subassemblyProxy, null); 
+        }
+        
+    }
+}
