@@ -15,7 +15,7 @@ namespace Host
             Assembly subassemblyAsm = Assembly.LoadFrom(Path.Combine(hostPath, @"IND_DualRailPlatform.dll"));
             // The class is internal, so the host finds it by name.
             Type subType = subassemblyAsm.GetType("Subassembly.IND_DualRailPlatform", true);
-            object subassembly = Activator.CreateInstance(subType, true);
+            object subassembly = Activator.CreateInstance(subType);
             foreach (string member in args)
                 subType.GetMethod(member).Invoke(subassembly, null);
         }
