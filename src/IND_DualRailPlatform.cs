@@ -8,6 +8,7 @@ namespace Subassembly
     using System.CodeDom.Compiler;
     using Microsoft.CSharp;
     using System.IO;
+    using System.Linq;
       
     /// <summary>
     /// Each instance forwards calls to one proxy object shared through static fields, built once
@@ -51,12 +52,6 @@ namespace Subassembly
                     if (outputProxyDLLTime < templateTime)
                         bRecompileProxy = true;
                 }
-                else
-                {
-                    // When the library exists but the template does not, the constructor returns
-                    // before loading anything, so the proxy and all four method handles stay null.
-                    return;
-                }
             }
 
             if (bRecompileProxy)
@@ -87,13 +82,11 @@ namespace Subassembly
         //------------------------------------------------------------------
         private static void InitializeMethods(string dllFile)
         {
-            // Any load or lookup failure is absorbed here, so the static constructor itself does
-            // not throw for these steps.
+            // A load or lookup failure throws out of the static constructor with its cause.
             try
             {                
                 Assembly proxyAsm = System.Reflection.Assembly.LoadFrom(dllFile);
-                // Passing true makes a missing type throw, and the catch below leaves the members
-                // unset instead of only some of them.
+                // Passing true makes a missing type throw, so the catch below reports it.
                 Type subType = proxyAsm.GetType("Autodesk.SubassemblyComposer.CivilRuntime.IND_DualRailPlatform", true);
                 _DrawMethod = subType.GetMethod("Draw");
                 _GetLogicalNamesMethod = subType.GetMethod("GetLogicalNames");
@@ -101,8 +94,9 @@ namespace Subassembly
                 _GetOutputParametersMethod = subType.GetMethod("GetOutputParameters");
                 _subassemblyProxy = Activator.CreateInstance(subType);
             }
-            catch (Exception )
+            catch (Exception e)
             {
+                throw new ApplicationException("Failed to load the proxy from " + dllFile + "!", e);
             }
         }
 
@@ -121,7 +115,8 @@ namespace Subassembly
                 // used afterwards in this process.
                 if (cr.Errors.HasErrors)
                 {
-                    throw new ApplicationException("Failed to compile assembly from source!" + cr.Errors.ToString());
+                    throw new ApplicationException("Failed to compile assembly from source!" + Environment.NewLine
+                        + string.Join(Environment.NewLine, cr.Errors.Cast<CompilerError>()));
                 }
             }
         }
