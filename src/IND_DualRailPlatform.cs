@@ -33,10 +33,10 @@ namespace Subassembly
             _GetInputParametersMethod = null;
             _GetOutputParametersMethod = null;   
             
-            string compilerPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-            string outputDLLPath = Path.Combine(compilerPath, @"5e266cc4b67744749073add3931f766c_Proxy.dll");
-            string proxyPath = Path.GetDirectoryName(Application.ExecutablePath);            
-            string templateFile = Path.Combine(proxyPath, @"ProxyDllTemplate.tpl");
+            string subassemblyPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            string outputDLLPath = Path.Combine(subassemblyPath, @"5e266cc4b67744749073add3931f766c_Proxy.dll");
+            string hostPath = Path.GetDirectoryName(Application.ExecutablePath);            
+            string templateFile = Path.Combine(hostPath, @"ProxyDllTemplate.tpl");
 
             bool bRecompileProxy = false;
             if (!File.Exists(outputDLLPath)) 
