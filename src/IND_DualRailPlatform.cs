@@ -63,10 +63,10 @@ namespace Subassembly
                 sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%", "5e266cc4b67744749073add3931f766c");
                 sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.5.131.0");                
 
-                string assemblyFormsWindows = @"System.Windows.Forms.dll";
+                string assemblyWindowsForms = @"System.Windows.Forms.dll";
                 string assemblyMicrosoftCSharp = @"Microsoft.CSharp.dll";
-                string assemblyDataDLL = @"System.dll";
-                string[] assembliesReferenced = new string[] { assemblyFormsWindows, assemblyMicrosoftCSharp, assemblyDataDLL };
+                string assemblySystem = @"System.dll";
+                string[] assembliesReferenced = new string[] { assemblyWindowsForms, assemblyMicrosoftCSharp, assemblySystem };
 
                 // The old library is deleted before compiling so the compiler writes a fresh file
                 // at the same path.
