@@ -102,7 +102,7 @@ namespace Subassembly
 
         private static void CompileCodes(string sourceCodes, string[] assembliesReferenced, string outputDLLPath)
         {
-            // The true argument keeps the compiler's temporary files after the build.
+            // The true argument adds debug information to the library.
             CompilerParameters cp = new CompilerParameters(assembliesReferenced, outputDLLPath, true);
             cp.GenerateExecutable = false;
 
